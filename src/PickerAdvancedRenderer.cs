@@ -1,0 +1,55 @@
+using Android.Content;
+using Android.Views;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(global::App.Controls.PickerAdvanced), typeof(App.Droid.PickerAdvancedRenderer))]
+namespace App.Droid
+{
+    class PickerAdvancedRenderer : PickerRenderer
+    {
+        private Context context;
+
+        public PickerAdvancedRenderer(Context context) : base(context)
+        {
+            try
+            {
+                this.context = context;
+            }
+            catch (Exception ex)
+            {
+                App.ManageException(ex);
+            }
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Picker> e)
+        {
+            try
+            {
+                base.OnElementChanged(e);
+
+                // Runs only on first attachment, so a recycled renderer does not reset its layout
+                // again.
+                if (e.OldElement == null)
+                {
+                    // Copying the current params keeps the existing width and height while the
+                    // margins are cleared.
+                    var element = new ViewGroup.MarginLayoutParams(this.Control.LayoutParameters);
+                    element.SetMargins(0, 0, 0, 0);
+                    this.LayoutParameters = element;
+                    this.Control.LayoutParameters = element;
+                    this.Control.SetPadding(0, 0, 0, 0);
+                    // Dropping the background removes the native underline and its built-in
+                    // padding, so the picker sits flush with its container.
+                    this.Control.Background = null;
+                    this.SetPadding(0, 0, 0, 0);
+                }
+            }
+            catch (Exception ex)
+            {
+                App.ManageException(ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using Android.Widget;
+using App.Interfaces;
+using System;
+using Xamarin.Forms.Platform.Android;
+using ContentType = Android.Media.ContentType;
+using ListView = Xamarin.Forms.ListView;
+
+namespace App.Droid.Services;
+
+public class ListViewGetItemService : IListViewGetItemService
+{
+    public int GetItemFromPoint(double x, double y, ListView formsListView)
+    {
+        try
+        {
+            var listViewRenderer = Xamarin.Forms.Platform.Android.Platform.GetRenderer(formsListView) as ListViewRenderer;
+            if (listViewRenderer?.Control == null)
+            {
+                return -1;
+            }
+
+            // PointToPosition works in the native view's own pixel coordinates, and any fraction
+            // is dropped. It returns -1 when the point is not on an item, which is the same value
+            // used for errors.
+            var position = listViewRenderer.Control.PointToPosition((int)x, (int)y);
+            return position;
+        }
+        catch (Exception ex)
+        {
+            App.ManageException(ex);
+        }
+        return -1;
+    }
+}
