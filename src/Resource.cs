@@ -17,6 +17,25 @@ namespace App.Droid
 			}
 		}
 		
+		public partial class Layout
+		{
+			
+			// aapt resource value: 0x7f0c0080
+			public const int Tabbar = 2131427456;
+			
+			// aapt resource value: 0x7f0c0081
+			public const int Toolbar = 2131427457;
+			
+			static Layout()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout()
+			{
+			}
+		}
+		
 		public partial class Xml
 		{
 			

@@ -8,7 +8,6 @@ using Android.Provider;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using AndroidX.Core.App;
 using App.Controls;
 using SharedLayer;
 using SharedLayer.Json;

@@ -2,7 +2,6 @@ using Android.Widget;
 using App.Interfaces;
 using System;
 using Xamarin.Forms.Platform.Android;
-using ContentType = Android.Media.ContentType;
 using ListView = Xamarin.Forms.ListView;
 
 namespace App.Droid.Services;

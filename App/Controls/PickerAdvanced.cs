@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace App.Controls
+{
+    public class PickerAdvanced : Picker
+    {
+    }
+}
