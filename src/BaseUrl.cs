@@ -1,6 +1,7 @@
 using System;
 using App.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(App.Droid.BaseUrl))]
 namespace App.Droid
 {
     public class BaseUrl : IBaseUrl

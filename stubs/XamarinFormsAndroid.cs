@@ -191,7 +191,11 @@ namespace Xamarin.Forms.Platform.Android
 
         public static IVisualElementRenderer GetRenderer(this VisualElement bindable) => (IVisualElementRenderer)bindable.GetValue(RendererProperty);
 
-        public static void SetRenderer(VisualElement bindable, IVisualElementRenderer value) => bindable.SetValue(RendererProperty, value);
+        public static void SetRenderer(VisualElement bindable, IVisualElementRenderer value)
+        {
+            bindable.SetValue(RendererProperty, value);
+            bindable.IsPlatformEnabled = value != null;
+        }
 
         /// <summary>The renderer registered for the element's type (or nearest base), else a default one, set to the element.</summary>
         public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, AContext context)

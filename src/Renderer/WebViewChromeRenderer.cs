@@ -28,7 +28,7 @@ using App.Interfaces;
 using Xamarin.Forms.Internals;
 using Color = Android.Graphics.Color;
 
-
+[assembly: Xamarin.Forms.Dependency(typeof(App.Droid.Renderer.WebViewSessionService))]
 namespace App.Droid.Renderer;
 
 public class WebViewChromeRenderer : WebViewRenderer

@@ -3,6 +3,7 @@ using Plugin.CurrentActivity;
 using System;
 using System.Collections.Generic;
 
+[assembly: Xamarin.Forms.Dependency(typeof(App.Droid.Services.AppsFlyerService))]
 namespace App.Droid.Services;
 
 public class AppsFlyerService : IAppsFlyer

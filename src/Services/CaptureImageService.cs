@@ -8,6 +8,7 @@ using View = Xamarin.Forms.View;
 using Plugin.CurrentActivity;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Dependency(typeof(App.Droid.Services.CaptureImageService))]
 namespace App.Droid.Services;
 
 public class CaptureImageService : IImageCapture

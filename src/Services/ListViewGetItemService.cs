@@ -4,6 +4,7 @@ using System;
 using Xamarin.Forms.Platform.Android;
 using ListView = Xamarin.Forms.ListView;
 
+[assembly: Xamarin.Forms.Dependency(typeof(App.Droid.Services.ListViewGetItemService))]
 namespace App.Droid.Services;
 
 public class ListViewGetItemService : IListViewGetItemService

@@ -8,6 +8,7 @@ using Float = Java.Lang.Float;
 using Integer = Java.Lang.Integer;
 using Object = Java.Lang.Object;
 
+[assembly: Xamarin.Forms.Dependency(typeof(App.Droid.Services.OptimoveService))]
 namespace App.Droid.Services;
 
 public class OptimoveService : IOptimove

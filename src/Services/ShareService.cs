@@ -16,6 +16,7 @@ using File = Java.IO.File;
 using FileStream = System.IO.FileStream;
 using Path = System.IO.Path;
 
+[assembly: Xamarin.Forms.Dependency(typeof(App.Droid.Services.ShareService))]
 namespace App.Droid.Services;
 
 public class ShareService : Activity, IShare

@@ -5,6 +5,7 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using View = Xamarin.Forms.View;
 
+[assembly: Xamarin.Forms.Dependency(typeof(App.Droid.Services.ViewLocationService))]
 namespace App.Droid.Services;
 
 public class ViewLocationService : IViewLocationService
