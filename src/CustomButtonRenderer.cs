@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using App.Controls;
 
+[assembly: ExportRenderer(typeof(global::App.Controls.CustomButton), typeof(App.Droid.CustomButtonRenderer))]
 namespace App.Droid
 {
     /// <summary>

@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using App.Controls;
 
+[assembly: ExportRenderer(typeof(global::App.Controls.CustomLabel), typeof(App.Droid.CustomLabelRenderer))]
 namespace App.Droid
 {
     public class CustomLabelRenderer : LabelRenderer

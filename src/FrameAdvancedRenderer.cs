@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using App.Controls;
 
+[assembly: ExportRenderer(typeof(global::App.Controls.FrameAdvanced), typeof(App.Droid.FrameAdvancedRenderer))]
 namespace App.Droid
 {
     /// <summary>

@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using App.Controls;
 
+[assembly: ExportRenderer(typeof(global::App.Controls.LabelAdvanced), typeof(App.Droid.LabelAdvancedRenderer))]
 namespace App.Droid
 {
     public class LabelAdvancedRenderer : LabelRenderer
