@@ -17,6 +17,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(global::App.Controls.WebViewAdvanced), typeof(App.Droid.Renderer.WebViewAdvancedRenderer))]
 namespace App.Droid.Renderer
 {
     public class WebViewAdvancedRenderer : WebViewRenderer

@@ -28,6 +28,8 @@ using App.Interfaces;
 using Xamarin.Forms.Internals;
 using Color = Android.Graphics.Color;
 
+[assembly: ExportRenderer(typeof(global::App.Controls.WebViewChrome), typeof(App.Droid.Renderer.WebViewChromeRenderer))]
+[assembly: ExportRenderer(typeof(global::App.Controls.CasinoWebViewAdvanced), typeof(App.Droid.Renderer.CasinoWebViewAdvancedRenderer))]
 [assembly: Xamarin.Forms.Dependency(typeof(App.Droid.Renderer.WebViewSessionService))]
 namespace App.Droid.Renderer;
 

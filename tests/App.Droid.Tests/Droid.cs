@@ -33,6 +33,10 @@ namespace App.Droid.Tests
             return view;
         }
 
+        /// <summary>The native control that the element's renderer shows.</summary>
+        public static TNative ControlOf<TNative>(VisualElement element) where TNative : Android.Views.View =>
+            (TNative)((Android.Views.ViewGroup)Xamarin.Forms.Platform.Android.Platform.GetRenderer(element).View).GetChildAt(0);
+
         public static string Console(Action action)
         {
             var original = System.Console.Out;

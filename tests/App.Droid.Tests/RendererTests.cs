@@ -12,9 +12,6 @@ namespace App.Droid.Tests
 {
     public class RendererTests
     {
-        private static TNative ControlOf<TNative>(VisualElement element) where TNative : Android.Views.View =>
-            (TNative)((ViewGroup)Platform.GetRenderer(element).View).GetChildAt(0);
-
         private static int BackgroundOf(Android.Views.View view) => ((ColorDrawable)view.Background).Color.ToArgb();
 
         [Fact]
@@ -29,7 +26,7 @@ namespace App.Droid.Tests
                 TextColorDisabled = Color.Gray,
                 BackgroundColorDisabled = Color.Silver
             }, new Rectangle(0, 0, 100, 40));
-            var control = ControlOf<Android.Widget.Button>(button);
+            var control = Droid.ControlOf<Android.Widget.Button>(button);
             Assert.Equal(Color.Gray.ToAndroid().ToArgb(), control.CurrentTextColor);
             Assert.Equal(Color.Silver.ToAndroid().ToArgb(), BackgroundOf(control));
 
@@ -49,7 +46,7 @@ namespace App.Droid.Tests
 
             var label = Droid.Show(new CustomLabel { Text = "Some words to justify", JustifyText = justify }, new Rectangle(0, 0, 100, 40));
 
-            Assert.Equal(expected, ControlOf<Android.Widget.TextView>(label).JustificationMode);
+            Assert.Equal(expected, Droid.ControlOf<Android.Widget.TextView>(label).JustificationMode);
         }
 
         [Theory]
@@ -59,7 +56,7 @@ namespace App.Droid.Tests
         {
             Droid.Launch();
 
-            var control = ControlOf<Android.Widget.EditText>(Droid.Show(new EntryAdvanced { Type = type }, new Rectangle(0, 0, 200, 40)));
+            var control = Droid.ControlOf<Android.Widget.EditText>(Droid.Show(new EntryAdvanced { Type = type }, new Rectangle(0, 0, 200, 40)));
 
             Assert.Equal(Android.Graphics.Color.White.ToArgb(), BackgroundOf(control));
             Assert.Equal((horizontal, vertical, horizontal, vertical), (control.PaddingLeft, control.PaddingTop, control.PaddingRight, control.PaddingBottom));
@@ -102,7 +99,7 @@ namespace App.Droid.Tests
             Droid.Launch();
             var picker = Droid.Show(new PickerAdvanced { ItemsSource = new[] { "A", "B" } }, new Rectangle(0, 0, 200, 40));
             var renderer = Platform.GetRenderer(picker).View;
-            var control = ControlOf<Android.Widget.EditText>(picker);
+            var control = Droid.ControlOf<Android.Widget.EditText>(picker);
 
             var margins = (ViewGroup.MarginLayoutParams)control.LayoutParameters;
             Assert.Equal((0, 0, 0, 0), (margins.LeftMargin, margins.TopMargin, margins.RightMargin, margins.BottomMargin));

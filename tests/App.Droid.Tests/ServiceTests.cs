@@ -165,8 +165,7 @@ namespace App.Droid.Tests
             Looper.MainLooper.RunUntilIdle();
 
             Assert.False(CookieManager.Instance.HasCookies());
-            var control = (Android.Webkit.WebView)((Android.Views.ViewGroup)Xamarin.Forms.Platform.Android.Platform.GetRenderer(webView).View).GetChildAt(0);
-            Assert.Equal("about:blank", control.Url);
+            Assert.Equal("about:blank", Droid.ControlOf<Android.Webkit.WebView>(webView).Url);
         }
     }
 }
