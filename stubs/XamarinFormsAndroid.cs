@@ -333,6 +333,14 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Whether the control would be wrapped in a container; here it never is.</summary>
         protected bool AutoPackage { get; set; } = true;
 
+        /// <summary>Creates Control with the element's Android defaults when the renderer gets its first element.</summary>
+        protected override void OnElementChanged(ElementChangedEventArgs<TView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null && Control == null)
+                SetNativeControl((TNativeView)Activator.CreateInstance(typeof(TNativeView), Context));
+        }
+
         protected void SetNativeControl(TNativeView control)
         {
             Control = control;
@@ -360,8 +368,6 @@ namespace Xamarin.Forms.Platform.Android
             base.OnElementChanged(e);
             if (e.NewElement == null)
                 return;
-            if (Control == null)
-                SetNativeControl(new AButton(Context));
             Control.Text = e.NewElement.Text;
             UpdateColors();
         }
@@ -391,11 +397,8 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementChanged(ElementChangedEventArgs<Label> e)
         {
             base.OnElementChanged(e);
-            if (e.NewElement == null)
-                return;
-            if (Control == null)
-                SetNativeControl(new ATextView(Context));
-            UpdateText();
+            if (e.NewElement != null)
+                UpdateText();
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -422,11 +425,8 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
         {
             base.OnElementChanged(e);
-            if (e.NewElement == null)
-                return;
-            if (Control == null)
-                SetNativeControl(new AEditText(Context));
-            Control.Text = e.NewElement.Text;
+            if (e.NewElement != null)
+                Control.Text = e.NewElement.Text;
         }
     }
 
@@ -439,11 +439,8 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementChanged(ElementChangedEventArgs<Picker> e)
         {
             base.OnElementChanged(e);
-            if (e.NewElement == null)
-                return;
-            if (Control == null)
-                SetNativeControl(new AEditText(Context));
-            Control.Text = e.NewElement.SelectedItem?.ToString();
+            if (e.NewElement != null)
+                Control.Text = e.NewElement.SelectedItem?.ToString();
         }
     }
 
@@ -456,11 +453,8 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementChanged(ElementChangedEventArgs<ListView> e)
         {
             base.OnElementChanged(e);
-            if (e.NewElement == null)
-                return;
-            if (Control == null)
-                SetNativeControl(new AListView(Context));
-            UpdateRows();
+            if (e.NewElement != null)
+                UpdateRows();
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -491,9 +485,8 @@ namespace Xamarin.Forms.Platform.Android
             base.OnElementChanged(e);
             if (e.NewElement == null)
                 return;
-            if (Control == null)
+            if (e.OldElement == null)
             {
-                SetNativeControl(new AWebView(Context));
                 Control.SetWebViewClient(new FormsWebViewClient(this));
                 Control.SetWebChromeClient(new FormsWebChromeClient());
             }
