@@ -140,8 +140,6 @@ namespace Android.Webkit
             list.Add(value);
         }
 
-        public string GetCookie(string url) => cookies.TryGetValue(url, out var list) ? string.Join("; ", list) : null;
-
         public bool HasCookies() => cookies.Count > 0;
 
         public void RemoveAllCookies(IValueCallback callback)
