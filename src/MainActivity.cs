@@ -76,9 +76,9 @@ namespace App.Droid
 
                 // Deeplink
                 var data = Intent?.Data;
-                if (data != null)
+                // A link that System.Uri cannot parse stays a ticket link, so the app still loads.
+                if (data != null && System.Uri.TryCreate(data.ToString(), UriKind.Absolute, out var url))
                 {
-                    var url = new System.Uri(data.ToString());
                     var isDeepLink = DeepLinkNavigatorPages.IsRouteKnow(url.Host);
 
                     if (isDeepLink)
@@ -117,17 +117,24 @@ namespace App.Droid
         // and before Start.
         protected void AppsFlyerRegistration()
         {
-            var conversionListener = new ConversionListener(this);
-            Com.Appsflyer.AppsFlyerLib.Instance.SetDebugLog(true);
+            try
+            {
+                var conversionListener = new ConversionListener(this);
+                Com.Appsflyer.AppsFlyerLib.Instance.SetDebugLog(true);
             
-            String devKey = ParameterService.GetAppsFlyerDevKey();
+                String devKey = ParameterService.GetAppsFlyerDevKey();
 
-            Com.Appsflyer.AppsFlyerLib.Instance.Init(devKey, conversionListener, this.Application);
-            Com.Appsflyer.AppsFlyerLib.Instance.SetAppInviteOneLink("ONELINK_TEMPLATE_ID");
-            Com.Appsflyer.AppsFlyerLib.Instance.RegisterConversionListener(this, conversionListener);
-            Com.Appsflyer.AppsFlyerLib.Instance.SetDisableAdvertisingIdentifiers(false);
+                Com.Appsflyer.AppsFlyerLib.Instance.Init(devKey, conversionListener, this.Application);
+                Com.Appsflyer.AppsFlyerLib.Instance.SetAppInviteOneLink("ONELINK_TEMPLATE_ID");
+                Com.Appsflyer.AppsFlyerLib.Instance.RegisterConversionListener(this, conversionListener);
+                Com.Appsflyer.AppsFlyerLib.Instance.SetDisableAdvertisingIdentifiers(false);
 
-            Com.Appsflyer.AppsFlyerLib.Instance.Start(this, devKey);
+                Com.Appsflyer.AppsFlyerLib.Instance.Start(this, devKey);
+            }
+            catch (Exception ex)
+            {
+                App.ManageException(ex);
+            }
         }
 
         protected override void OnStart()
@@ -174,6 +181,21 @@ namespace App.Droid
             try
             {
                 base.OnNewIntent(intent);
+
+                // Single-task launch mode: a link opened while the app runs arrives here, not in
+                // OnCreate, and replaces the ticket or deep link of the earlier one.
+                Intent = intent;
+                if (intent?.Data != null)
+                {
+                    App.Ticket = GetTicketId();
+                    App.DeepLink = null;
+                    if (System.Uri.TryCreate(intent.Data.ToString(), UriKind.Absolute, out var url) && DeepLinkNavigatorPages.IsRouteKnow(url.Host))
+                    {
+                        App.Ticket = null;
+                        App.DeepLink = url;
+                    }
+                }
+
                 FirebasePushNotificationManager.ProcessIntent(this, intent);
             }
             catch (Exception ex)

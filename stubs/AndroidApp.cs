@@ -44,6 +44,7 @@ namespace Android.App
         {
             var activity = new T { Intent = intent ?? new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher) };
             Application.Context = new Application();
+            Looper.MainThread = System.Threading.Thread.CurrentThread;
             activity.PerformCreate(null);
             activity.PerformStart();
             Looper.MainLooper.RunUntilIdle();

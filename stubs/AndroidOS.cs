@@ -1,5 +1,5 @@
 // Stand-in for Android.OS: the device's API level, its external storage, StrictMode and the main
-// looper, the one queue of UI-thread work that the host runs.
+// looper, the one queue of UI-thread work that the host runs on the thread that launched the app.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -69,6 +69,11 @@ namespace Android.OS
         private readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
 
         public static Looper MainLooper { get; } = new Looper();
+
+        /// <summary>The thread that launched the app; others, such as the JavaBridge thread, have no looper.</summary>
+        internal static System.Threading.Thread MainThread { get; set; }
+
+        public static Looper MyLooper() => System.Threading.Thread.CurrentThread == MainThread ? MainLooper : null;
 
         public void Post(Action action)
         {

@@ -316,7 +316,10 @@ namespace Android.Widget
     {
         private string text;
 
-        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast { text = text };
+        public static Toast MakeText(Context context, string text, ToastLength duration) =>
+            Android.OS.Looper.MyLooper() == null
+                ? throw new Java.Lang.RuntimeException("Can't toast on a thread that has not called Looper.prepare()")
+                : new Toast { text = text };
 
         public void Show()
         {

@@ -203,14 +203,34 @@ namespace Android.Webkit
                 LoadUrl(url);
         }
 
-        /// <summary>The page calls window.name.method(args): only a method marked for JavaScript and exported under that name.</summary>
+        /// <summary>
+        /// The page calls window.name.method(args): only a method marked for JavaScript and exported under
+        /// that name, run on the JavaBridge thread; what it throws there crashes the app, so it is rethrown.
+        /// </summary>
         public object InvokeJavascriptInterface(string name, string method, params object[] args)
         {
             var target = JavascriptInterfaces[name];
             var member = target.GetType().GetMethods().Single(m =>
                 m.GetCustomAttribute<JavascriptInterfaceAttribute>() != null &&
                 m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == method);
-            return member.Invoke(target, args);
+            object result = null;
+            Exception crash = null;
+            var bridge = new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    result = member.Invoke(target, args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    crash = e.InnerException;
+                }
+            }) { Name = "JavaBridge" };
+            bridge.Start();
+            bridge.Join();
+            if (crash != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(crash);
+            return result;
         }
 
         /// <summary>The page's file input is tapped; whether the chrome client took the callback.</summary>

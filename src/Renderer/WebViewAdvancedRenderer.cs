@@ -312,7 +312,7 @@ namespace App.Droid.Renderer
             }
             catch (Exception ex)
             {
-                Android.Widget.Toast.MakeText(_context, "Errore apertura PDF: " + ex.Message, Android.Widget.ToastLength.Long).Show();
+                Device.BeginInvokeOnMainThread(() => Android.Widget.Toast.MakeText(_context, "Errore apertura PDF: " + ex.Message, Android.Widget.ToastLength.Long).Show());
             }
         }
 
@@ -338,11 +338,11 @@ namespace App.Droid.Renderer
             }
             catch (ActivityNotFoundException)
             {
-                Android.Widget.Toast.MakeText(_context, "Nessuna app trovata per aprire PDF", Android.Widget.ToastLength.Long).Show();
+                Device.BeginInvokeOnMainThread(() => Android.Widget.Toast.MakeText(_context, "Nessuna app trovata per aprire PDF", Android.Widget.ToastLength.Long).Show());
             }
             catch (Exception ex)
             {
-                Android.Widget.Toast.MakeText(_context, "Errore apertura PDF: " + ex.Message, Android.Widget.ToastLength.Long).Show();
+                Device.BeginInvokeOnMainThread(() => Android.Widget.Toast.MakeText(_context, "Errore apertura PDF: " + ex.Message, Android.Widget.ToastLength.Long).Show());
             }
         }
 
@@ -367,7 +367,7 @@ namespace App.Droid.Renderer
             }
             catch (ActivityNotFoundException ex)
             {
-                Android.Widget.Toast.MakeText(_context, "Nessuna app trovata per aprire PDF " + ex.Message, Android.Widget.ToastLength.Long).Show();
+                Device.BeginInvokeOnMainThread(() => Android.Widget.Toast.MakeText(_context, "Nessuna app trovata per aprire PDF " + ex.Message, Android.Widget.ToastLength.Long).Show());
             }
         }
 
@@ -377,7 +377,6 @@ namespace App.Droid.Renderer
         {
             try
             {
-                url = dict.Keys.FirstOrDefault();
                 if (url != null && dict.ContainsKey(url))
                 {
                     var base64WithMimeType = dict[url];
@@ -407,7 +406,11 @@ namespace App.Droid.Renderer
             }
             catch (ActivityNotFoundException ex)
             {
-                Android.Widget.Toast.MakeText(_context, "Nessuna app trovata per aprire PDF " + ex.Message, Android.Widget.ToastLength.Long).Show();
+                Device.BeginInvokeOnMainThread(() => Android.Widget.Toast.MakeText(_context, "Nessuna app trovata per aprire PDF " + ex.Message, Android.Widget.ToastLength.Long).Show());
+            }
+            catch (Exception ex)
+            {
+                Device.BeginInvokeOnMainThread(() => Android.Widget.Toast.MakeText(_context, "Errore apertura PDF: " + ex.Message, Android.Widget.ToastLength.Long).Show());
             }
         }
 

@@ -208,12 +208,13 @@ public class WebViewChromeRenderer : WebViewRenderer
 
                 _activity.StartActivityForResult(chooserIntent, FileChooserRequestCode);
                 // Returning true tells the WebView the app owns the callback. On an exception
-                // false is returned and the callback is not answered here.
+                // false is returned and the callback is neither answered nor kept here.
                 return true;
             }
             catch (Exception ex)
             {
                 App.ManageException(ex);
+                _renderer.filePathCallback = null;
                 return false;
             }
         }
@@ -497,10 +498,9 @@ public class JsCasinoBridge : Java.Lang.Object
                         case "login4casino":
                             var loginObj = new JObject();
                             loginObj["action"] = "login4casino";
-                            // Value<string> throws if params is an object or array. The exception
-                            // happens inside the main-thread callback, outside the surrounding
-                            // try.
-                            loginObj["params"] = obj["params"]?.Value<string>();
+                            // A plain params value is copied as a string; an object or array
+                            // is copied whole.
+                            loginObj["params"] = obj["params"] is JContainer container ? container.DeepClone() : (JToken)obj["params"]?.Value<string>();
                             webView?.RaiseJsMessage(loginObj);
                             break;
                         case "casino4logout":

@@ -36,21 +36,30 @@ namespace App.Droid.Tests
         }
 
         [Fact]
-        public void TicketLinkWhoseHostIsNoRouteSetsTheTicketKeepingItsCase()
+        public void TicketLinkWhoseHostIsNoRouteSetsTheTicketKeepingItsCaseEvenWhenMalformed()
         {
             Droid.Launch("appsport://TICKET42");
+            var loaded = Xamarin.Forms.Application.Current;
 
             Assert.Equal("TICKET42", App.Ticket);
             Assert.Null(App.DeepLink);
+
+            Droid.Launch("appsport://TICKET 42");
+            Assert.NotSame(loaded, Xamarin.Forms.Application.Current);
+            Assert.Equal("TICKET 42", App.Ticket);
         }
 
         [Fact]
-        public void DeepLinkToAKnownRouteSetsTheDeepLinkAndNoTicket()
+        public void DeepLinkToAKnownRouteSetsTheDeepLinkAndNoTicketUntilALaterLinkReplacesIt()
         {
-            Droid.Launch("appsport://casino/lobby?game=7");
+            var activity = Droid.Launch("appsport://casino/lobby?game=7");
 
             Assert.Null(App.Ticket);
             Assert.Equal(new Uri("appsport://casino/lobby?game=7"), App.DeepLink);
+
+            activity.PerformNewIntent(new Intent(Intent.ActionView).SetDataAndType(Android.Net.Uri.Parse("appsport://TICKET7"), null));
+            Assert.Equal("TICKET7", App.Ticket);
+            Assert.Null(App.DeepLink);
         }
 
         [Fact]

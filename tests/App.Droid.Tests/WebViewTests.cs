@@ -38,6 +38,23 @@ namespace App.Droid.Tests
             return Droid.ControlOf<AWebView>(view);
         }
 
+        /// <summary>Runs the action with the shared storage unavailable: its path runs through a file.</summary>
+        private static T WithoutStorage<T>(Func<T> action)
+        {
+            var blocker = Path.GetTempFileName();
+            var original = System.Environment.GetEnvironmentVariable("EXTERNAL_STORAGE");
+            System.Environment.SetEnvironmentVariable("EXTERNAL_STORAGE", Path.Combine(blocker, "sdcard"));
+            try
+            {
+                return action();
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("EXTERNAL_STORAGE", original);
+                File.Delete(blocker);
+            }
+        }
+
         private static object Page(AWebView control, string method, params object[] args)
         {
             var result = control.InvokeJavascriptInterface("androidBridge", method, args);
@@ -114,7 +131,7 @@ namespace App.Droid.Tests
         }
 
         [Fact]
-        public void JsBridgeIgnoresOtherSchemesAndToastsWhenNoViewerIsInstalled()
+        public void JsBridgeIgnoresOtherSchemesAndToastsWhenNoViewerIsInstalledOrTheFileCannotBeWritten()
         {
             Droid.Launch();
             var control = Show(new WebViewAdvanced { Source = "https://example.com/", EnablePostMessage = true });
@@ -122,21 +139,25 @@ namespace App.Droid.Tests
             Page(control, "openPdf", "file:///sdcard/doc.pdf");
             Assert.Null(ActivityThread.LastToast);
             Page(control, "openPdf", "https://example.com/doc.pdf");
+            Assert.Equal("Nessuna app trovata per aprire PDF", ActivityThread.LastToast);
+            Page(control, "saveCurrentBase64File", "data:application/pdf;base64,JVBERg==", "blob:https://example.com/1");
+            WithoutStorage(() => Page(control, "openCurrentBase64File", "blob:https://example.com/1"));
 
             Assert.Empty(ActivityThread.StartedActivities);
-            Assert.Equal("Nessuna app trovata per aprire PDF", ActivityThread.LastToast);
+            Assert.StartsWith("Errore apertura PDF: ", ActivityThread.LastToast);
         }
 
         [Fact]
-        public void JsBridgeSavesABlobPdfToDownloadsAndOpensIt()
+        public void JsBridgeSavesTheClickedBlobPdfToDownloadsAndOpensIt()
         {
             Droid.Launch();
             ActivityThread.InstalledApps.Add(new InstalledApp(PdfViewer, Intent.ActionView, "application/pdf"));
             var control = Show(new WebViewAdvanced { Source = "https://example.com/", EnablePostMessage = true });
             var pdf = Encoding.ASCII.GetBytes("%PDF-1.4 receipt");
 
-            Page(control, "saveCurrentBase64File", "data:application/pdf;base64," + Convert.ToBase64String(pdf), "blob:https://example.com/1");
-            Page(control, "openCurrentBase64File", "blob:https://example.com/1");
+            Page(control, "saveCurrentBase64File", "data:application/pdf;base64,JVBERg==", "blob:https://example.com/1");
+            Page(control, "saveCurrentBase64File", "data:application/pdf;base64," + Convert.ToBase64String(pdf), "blob:https://example.com/2");
+            Page(control, "openCurrentBase64File", "blob:https://example.com/2");
 
             var intent = Assert.Single(ActivityThread.StartedActivities);
             var name = intent.Data.ToString().Split('/').Last();
@@ -173,19 +194,22 @@ namespace App.Droid.Tests
         }
 
         [Fact]
-        public void WebViewChromeAnswersNullToACancelAndToAReplacedChooser()
+        public void WebViewChromeAnswersNullToACancelAndToAReplacedChooserButNotToAFailedOne()
         {
             var activity = Droid.Launch();
             var control = Show(new WebViewChrome { Source = "https://example.com/" });
             var first = new Callback();
+            var failed = new Callback();
             var second = new Callback();
 
             control.ShowFileChooser(first);
+            Assert.False(WithoutStorage(() => control.ShowFileChooser(failed)));
             control.ShowFileChooser(second);
             activity.DispatchActivityResult(1, Result.Canceled, null);
             activity.DispatchActivityResult(1, Result.Canceled, null);
 
             Assert.Null(Assert.Single(first.Values));
+            Assert.Empty(failed.Values);
             Assert.Null(Assert.Single(second.Values));
         }
 
@@ -237,6 +261,7 @@ namespace App.Droid.Tests
             {
                 "{\"action\":\" closeCasinoWeb \",\"extra\":1}",
                 "{\"action\":\"login4casino\",\"params\":\"token-1\",\"extra\":1}",
+                "{\"action\":\"login4casino\",\"params\":{\"token\":\"token-3\"}}",
                 "{\"action\":\"casino4logout\"}",
                 "{\"action\":\"openWallet\"}",
                 "{\"params\":\"token-2\"}",
@@ -250,6 +275,7 @@ namespace App.Droid.Tests
             {
                 "{\"action\":\"closeCasinoWeb\"}",
                 "{\"action\":\"login4casino\",\"params\":\"token-1\"}",
+                "{\"action\":\"login4casino\",\"params\":{\"token\":\"token-3\"}}",
                 "{\"action\":\"casino4logout\"}"
             }, messages.Select(m => m.ToString(Newtonsoft.Json.Formatting.None)));
         }
