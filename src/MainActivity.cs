@@ -156,7 +156,7 @@ namespace App.Droid
             {
                 // POST_NOTIFICATIONS is a runtime permission only from API 33; below that,
                 // notifications need no prompt.
-                if ((int)Build.VERSION.SdkInt < 33)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.Tiramisu)
                     return;
 
                 string[] permissions = { global::Android.Manifest.Permission.PostNotifications };

@@ -90,7 +90,7 @@ namespace App.Droid.Renderer
                     Control.Settings.LoadWithOverviewMode = true; // fit page to screen width
                     Control.Settings.UseWideViewPort = true; // supporta meta viewport
 
-                    if ((int)Build.VERSION.SdkInt >= 19)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
                     {
                         Control.SetLayerType(LayerType.Hardware, null);
                     }
@@ -174,7 +174,7 @@ namespace App.Droid.Renderer
                     {
                        
                         // Inietta lo script per ridefinire il comportamento di postMessage
-                        if ((int)Build.VERSION.SdkInt >= 19)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
                         {
                             // for Kitkat and onwards
                             view.EvaluateJavascript(JavascriptToInject, null);

@@ -63,9 +63,8 @@ public class WebViewChromeRenderer : WebViewRenderer
             Control.Settings.MediaPlaybackRequiresUserGesture = false;
             Control.SetWebChromeClient(new WebViewChromeAndroid(this));
 
-            // SdkInt is compared as an int, so hardware layers are used from API 19 on and
-            // software layers below that.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 19) // API 19 = Android 4.4 KitKat
+            // Hardware layers are used from API 19 (KitKat) on and software layers below that.
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
             {
                 // API 19+ Hardware acceleration pu√≤ essere utile sui dispositivi Android pi√π recenti
                 Control.SetLayerType(LayerType.Hardware, null);
@@ -403,7 +402,7 @@ public class CasinoWebViewAdvancedRenderer : WebViewRenderer
                 {
                     // Below API 19 EvaluateJavascript is unavailable, so the script is run through
                     // a javascript: URL.
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= 19) // API 19 = Android 4.4 KitKat
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
                     {
                         view.EvaluateJavascript(JavascriptToInject, null);
 
