@@ -41,15 +41,15 @@ namespace App.Droid
                     var heightSize = MeasureSpec.GetSize(heightMeasureSpec);
 
                     var marginWidthDefault = controlAdvanced.MarginWidthAutoSize;
-                    var marginHeigthDefault = controlAdvanced.MarginHegihtAutoSize;
+                    var marginHeightDefault = controlAdvanced.MarginHegihtAutoSize;
 
-                    var MinSize = controlAdvanced.MinFontSize;
-                    var MaxSize = controlAdvanced.MaxFontSize;
+                    var minSize = controlAdvanced.MinFontSize;
+                    var maxSize = controlAdvanced.MaxFontSize;
 
                     // Converts pixels to scaled units and subtracts the auto-size margin. For
                     // example, 600 px at ScaledDensity 3 with margin 20 gives 180.
                     var deltaWidth = widthSize / Resources.DisplayMetrics.ScaledDensity - marginWidthDefault;
-                    var deltaHeight = heightSize / Resources.DisplayMetrics.ScaledDensity - marginHeigthDefault;
+                    var deltaHeight = heightSize / Resources.DisplayMetrics.ScaledDensity - marginHeightDefault;
 
                     if (!String.IsNullOrWhiteSpace(element.Text))
                     {
@@ -68,7 +68,7 @@ namespace App.Droid
                         // ≈ 14.6, truncated to 14.
                         var fontSize = (int)Math.Sqrt((deltaWidth * deltaHeight) / (charNumber * kX * kY));
 
-                        element.FontSize = fontSize > MaxSize ? MaxSize : fontSize < MinSize ? MinSize : fontSize;
+                        element.FontSize = fontSize > maxSize ? maxSize : fontSize < minSize ? minSize : fontSize;
                     }
                 }
             }

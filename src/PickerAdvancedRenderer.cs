@@ -35,10 +35,10 @@ namespace App.Droid
                 {
                     // Copying the current params keeps the existing width and height while the
                     // margins are cleared.
-                    var element = new ViewGroup.MarginLayoutParams(this.Control.LayoutParameters);
-                    element.SetMargins(0, 0, 0, 0);
-                    this.LayoutParameters = element;
-                    this.Control.LayoutParameters = element;
+                    var layoutParams = new ViewGroup.MarginLayoutParams(this.Control.LayoutParameters);
+                    layoutParams.SetMargins(0, 0, 0, 0);
+                    this.LayoutParameters = layoutParams;
+                    this.Control.LayoutParameters = layoutParams;
                     this.Control.SetPadding(0, 0, 0, 0);
                     // Dropping the background removes the native underline and its built-in
                     // padding, so the picker sits flush with its container.

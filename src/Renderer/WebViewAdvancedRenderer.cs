@@ -106,7 +106,7 @@ namespace App.Droid.Renderer
                         if (!value)
                         {
                             Control.VerticalScrollBarEnabled = false;
-                            Control.Touch += (senderr, touch) => touch.Handled = touch.Event.Action == MotionEventActions.Move;
+                            Control.Touch += (sender, touch) => touch.Handled = touch.Event.Action == MotionEventActions.Move;
                         }
 
                         /// Android Code used to enable the JavaScript.
@@ -266,7 +266,7 @@ namespace App.Droid.Renderer
     {
         private readonly Controls.WebViewAdvanced webView;
         private readonly Android.Content.Context _context;
-        private Dictionary<string, string> dict = new Dictionary<string, string>();
+        private Dictionary<string, string> base64Files = new Dictionary<string, string>();
 
         public JsBridge(Context context, Controls.WebViewAdvanced webView)
         {
@@ -348,19 +348,19 @@ namespace App.Droid.Renderer
 
         [Android.Webkit.JavascriptInterface]
         [Java.Interop.Export("saveCurrentBase64File")]
-        public void SaveCurrentBase64File(string content, string blogUrl)
+        public void SaveCurrentBase64File(string content, string blobUrl)
         {
             try
             {
                 if (content != null &&  content.StartsWith("data") && content.Contains("pdf"))
                 {
-                    if (dict.ContainsKey(blogUrl))
+                    if (base64Files.ContainsKey(blobUrl))
                     {
-                        dict[blogUrl] = content;
+                        base64Files[blobUrl] = content;
                     }
                     else
                     {
-                        dict.Add(blogUrl, content);
+                        base64Files.Add(blobUrl, content);
                     }
                 }
 
@@ -377,9 +377,9 @@ namespace App.Droid.Renderer
         {
             try
             {
-                if (url != null && dict.ContainsKey(url))
+                if (url != null && base64Files.ContainsKey(url))
                 {
-                    var base64WithMimeType = dict[url];
+                    var base64WithMimeType = base64Files[url];
                     byte[] bytes = Android.Util.Base64.Decode(base64WithMimeType.Split(",")[1], Android.Util.Base64Flags.Default);
 
                     string fileName = $"richiesta_prelievo_{DateTime.Now:yyyyMMdd_HHmmss}.pdf";

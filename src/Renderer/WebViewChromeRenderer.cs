@@ -84,7 +84,7 @@ public class WebViewChromeRenderer : WebViewRenderer
 
                     // When vertical scrolling is turned off, Move events are consumed so the page
                     // cannot be dragged, while taps and other actions still pass through.
-                    Control.Touch += (senderr, touch) =>
+                    Control.Touch += (sender, touch) =>
                     {
                         touch.Handled = touch.Event.Action == MotionEventActions.Move;
                     };

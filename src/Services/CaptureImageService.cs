@@ -27,13 +27,13 @@ public class CaptureImageService : IImageCapture
         try
         {
             var renderer = view.GetRenderer();
-            var XFormsView = renderer.View;
+            var nativeView = renderer.View;
 
-            using (Bitmap b = Bitmap.CreateBitmap(XFormsView.Width, XFormsView.Height, Bitmap.Config.Argb8888))
+            using (Bitmap b = Bitmap.CreateBitmap(nativeView.Width, nativeView.Height, Bitmap.Config.Argb8888))
             {
                 Canvas c = new Canvas(b);
 
-                XFormsView.Draw(c);
+                nativeView.Draw(c);
 
 
                 using (var stream = new MemoryStream())
