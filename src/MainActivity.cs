@@ -225,9 +225,7 @@ namespace App.Droid
         {
             try
             {
-                var ticketId = Intent?.Data?.EncodedAuthority;
-
-                return ticketId;
+                return Intent?.Data?.EncodedAuthority;
             }
             catch (Exception ex)
             {
@@ -247,9 +245,7 @@ namespace App.Droid
 
                 if (resolver != null && !string.IsNullOrEmpty(name))
                 {
-                    var deviceId = Settings.Secure.GetString(resolver, name);
-
-                    return deviceId;
+                    return Settings.Secure.GetString(resolver, name);
                 }
             }
             catch (Exception ex)
@@ -395,7 +391,7 @@ namespace App.Droid
 
                         string bundleId = Xamarin.Essentials.AppInfo.PackageName;
 
-                        var clientInfo = googleServicefile.Client.Where(x => x.ClientInfo.AndroidClientInfo.PackageName == bundleId).ToList().FirstOrDefault();
+                        var clientInfo = googleServicefile.Client.Where(x => x.ClientInfo.AndroidClientInfo.PackageName == bundleId).FirstOrDefault();
                         
                         if (clientInfo != null)
                         {

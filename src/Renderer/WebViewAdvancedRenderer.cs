@@ -102,8 +102,7 @@ namespace App.Droid.Renderer
                     if (e.NewElement != null)
                     {
                         // nascondo scroll verticale
-                        bool value = webApp.VerticalScrolling;
-                        if (!value)
+                        if (!webApp.VerticalScrolling)
                         {
                             Control.VerticalScrollBarEnabled = false;
                             Control.Touch += (sender, touch) => touch.Handled = touch.Event.Action == MotionEventActions.Move;

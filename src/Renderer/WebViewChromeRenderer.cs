@@ -77,8 +77,7 @@ public class WebViewChromeRenderer : WebViewRenderer
             if (e.NewElement != null)
             {
                 var view = e.NewElement as WebViewChrome;
-                var enableVscroll = view.VerticalScrolling;
-                if (!enableVscroll)
+                if (!view.VerticalScrolling)
                 {
                     Control.VerticalScrollBarEnabled = false;
 

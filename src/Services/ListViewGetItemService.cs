@@ -22,8 +22,7 @@ public class ListViewGetItemService : IListViewGetItemService
             // PointToPosition works in the native view's own pixel coordinates, and any fraction
             // is dropped. It returns -1 when the point is not on an item, which is the same value
             // used for errors.
-            var position = listViewRenderer.Control.PointToPosition((int)x, (int)y);
-            return position;
+            return listViewRenderer.Control.PointToPosition((int)x, (int)y);
         }
         catch (Exception ex)
         {

@@ -111,7 +111,7 @@ public static class DictionaryExtensions
             long l => new Java.Lang.Long(l),
             double d => new Double(d),
             float f => new Float(f),
-            _ => (Object)obj.ToString(),
+            _ => obj.ToString(),
         };
     }
 }

@@ -43,7 +43,7 @@ public class ShareService : Activity, IShare
             // The factory returns the same stream every time, so the stream must be positioned at
             // the start of the image data before the call.
             var p = Xamarin.Forms.ImageSource.FromStream(() => stream);
-            var bitmapImage = (Android.Graphics.Bitmap)await imageSourceHandler.LoadImageAsync(p, Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity, default);
+            var bitmapImage = await imageSourceHandler.LoadImageAsync(p, Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity, default);
             using (var fileOutputStream = new FileStream(file.AbsolutePath, System.IO.FileMode.Create))
             {
                 bitmapImage.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, fileOutputStream);
