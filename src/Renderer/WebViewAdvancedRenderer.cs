@@ -198,9 +198,9 @@ namespace App.Droid.Renderer
                 // saving the blob html to the js apps
                 string js = @"
                     (function() {
-                        const orig = URL.createObjectURL; // 1️⃣ salvo l’originale
+                        const orig = URL.createObjectURL; // salvo l’originale
 
-                        URL.createObjectURL = function(blob) { // 2️⃣ creo la mia versione
+                        URL.createObjectURL = function(blob) { // creo la mia versione
                             const url = orig.call(URL, blob);
                             const reader = new FileReader();
                             reader.onloadend = function() {
@@ -208,7 +208,7 @@ namespace App.Droid.Renderer
                             };
                             reader.readAsDataURL(blob); // converte in Base64 con prefisso MIME
 
-                            return url; // 4️⃣ restituisco l’URL come farebbe normalmente
+                            return url; // restituisco l’URL come farebbe normalmente
                         };
                     })();
                 ";

@@ -66,7 +66,7 @@ public class WebViewChromeRenderer : WebViewRenderer
             // Hardware layers are used from API 19 (KitKat) on and software layers below that.
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
             {
-                // API 19+ Hardware acceleration pu√≤ essere utile sui dispositivi Android pi√π recenti
+                // API 19+ Hardware acceleration può essere utile sui dispositivi Android più recenti
                 Control.SetLayerType(LayerType.Hardware, null);
             }
             else
